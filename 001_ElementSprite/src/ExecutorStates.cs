@@ -1,0 +1,12 @@
+namespace ElementSprite
+{
+    /// <summary>
+    /// States an executor reports while running scripts.
+    /// </summary>
+    public enum ExecutorStates
+    {
+        Idle,
+        Executing,
+        Paused
+    }
+}
