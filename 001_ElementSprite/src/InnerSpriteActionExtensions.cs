@@ -11,9 +11,9 @@ namespace ElementSprite
         public static DoubleKeyFrame GenerateDoubleKeyFrame(this SpriteAction action, Double value)
         {
             DoubleKeyFrame keyFrame = null;
-            // Only Linear gives an interpolating frame; every other mode jumps straight to the
+            // Only Continuous gives an interpolating frame; every other mode jumps straight to the
             // value at its KeyTime.
-            if (action.LinkMode == LinkModes.Linear)
+            if (action.LinkMode == LinkModes.Continuous)
             {
                 var easingKeyFrame = new EasingDoubleKeyFrame();
                 // With no Easing set, the frame interpolates linearly.

@@ -120,13 +120,13 @@ namespace ElementSprite
 					taskList.Add(_skewExecutor.ExecuteAsync(stage.Skew));
 				}
 				// Stop
-				if (taskList.Count == 0) return actorCount <= 0;
+				if (taskList.Count == 0) return actorCount > 0;
 				await Task.WhenAll(taskList);
 				++actorCount;
+				if (_isStoped) return false;
 				if (loop.HasCount && actorCount >= loop.Count) return true;
 				// A duration-based repeat runs a single pass only.
 				if (loop.HasDuration) return true;
-				if (_isStoped) return false;
 			}
 		}
 

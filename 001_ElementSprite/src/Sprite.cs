@@ -210,6 +210,7 @@ namespace ElementSprite
             this.SaveOrignalState();
 
             this._scriptStageExecutor = new ScriptStageExecutor(element);
+            element.Unloaded += this.OnElementUnloaded;
         }
 
         public async Task ExecuteAsync(Script script)
@@ -231,11 +232,10 @@ namespace ElementSprite
             {
                 foreach (var stage in script.Stages)
                 {
-                    var isStop = await this._scriptStageExecutor.ExecuteAsync(stage, startTime);
+                    var isCompleted = await this._scriptStageExecutor.ExecuteAsync(stage, startTime);
 
-                    // A stop ends only the current pass over the stages; the outer loop still
-                    // checks the repeat rule.
-                    if (isStop) break;
+                    // A stopped stage ends the whole run, repeats included.
+                    if (!isCompleted) return;
                 }
 
                 // With a count of 3 the stages run three times; a duration-based behavior keeps

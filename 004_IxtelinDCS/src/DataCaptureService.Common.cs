@@ -368,7 +368,7 @@ namespace Ixtelin.DCS
 
             // The relative path depends on the process working directory, the same base
             // GetAccessTokenAsync uses.
-            var ticketPath = Path.Combine(Environment.CurrentDirectory, "DCS\\ticket.json");
+            var ticketPath = Path.Combine(Environment.CurrentDirectory, "DCS", "ticket.json");
             var ticketDic = DeserializeJsonData<Dictionary<string, string>>(ticketPath);
             var ticket = ticketDic["ticket"];
 

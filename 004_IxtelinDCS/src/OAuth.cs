@@ -42,9 +42,10 @@ namespace Ixtelin.DCS
 
         /// <summary>
         /// Parts are joined as they are, with nothing inserted between them. For example, Host "H",
-        /// Port "8080" and OAuthUrl "/p" give "H:8080/p". An empty Port drops the colon.
+        /// Port "8080" and OAuthUrl "/p" give "H:8080/p". An empty Port drops the colon. A path
+        /// given takes the place of OAuthUrl.
         /// </summary>
-        private static string BuildUrl(AppConfig config)
+        internal static string BuildUrl(AppConfig config, string path = null)
         {
             var src = new StringBuilder(config.Host);
             if (!string.IsNullOrEmpty(config.Port))
@@ -52,7 +53,7 @@ namespace Ixtelin.DCS
                 src.Append(":");
                 src.Append(config.Port);
             }
-            src.Append(config.OAuthUrl);
+            src.Append(path ?? config.OAuthUrl);
             return src.ToString();
         }
     }
