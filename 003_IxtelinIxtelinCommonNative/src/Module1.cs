@@ -645,7 +645,7 @@ namespace Ixtelin.IxtelinCommonNative
             if (IntPtr.Zero != (IntPtr)buf)
             {
                 // get a NON-MANAGED const string
-                IntPtr ptr = System.Runtime.InteropServices.Marshal.StringToHGlobalAuto(managedString);
+                IntPtr ptr = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(managedString);
                 unsafe
                 {
                     char * p = (char*)(void*)ptr;
