@@ -98,6 +98,11 @@ namespace Ixtelin.Storage
             CurrentUser = null;
         }
 
+        public void SwitchToOfflineMode()
+        {
+            if (CurrentUser != null) CurrentUser.OfflineMode = true;
+        }
+
         public LoginStatus SwitchToOnlineMode()
         {
             if (CurrentUser == null) return LoginStatus.NoCurrentUser;
