@@ -24,6 +24,14 @@ namespace Ixtelin.Kel.GUI
 			};
 			appNotifyIcon.DoubleClick += (sender, e) => AppCommands.Show.Execute(null, this);
 			Closed += (sender, e) => appNotifyIcon.Dispose();
+			Closing += (sender, e) =>
+			{
+				if (!App.UserExit)
+				{
+					e.Cancel = true;
+					App.ShutdownApp();
+				}
+			};
 		}
 
 		private void OnShowExecuted(object sender, ExecutedRoutedEventArgs e)
