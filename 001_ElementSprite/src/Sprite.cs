@@ -239,10 +239,11 @@ namespace ElementSprite
                 }
 
                 // With a count of 3 the stages run three times; a duration-based behavior keeps
-                // looping, and neither count nor duration gives a single pass.
+                // looping until that much time has passed since the start, and neither count nor
+                // duration gives a single pass.
                 repeatCount++;
             } while (((repeatBehavior.HasCount) && (repeatCount < repeatBehavior.Count))
-                || (repeatBehavior.HasDuration));
+                || ((repeatBehavior.HasDuration) && (DateTime.Now.Ticks - startTime < repeatBehavior.Duration.Ticks)));
         }
 
         public override void Pause()

@@ -452,11 +452,11 @@ namespace Ixtelin.IxtelinCommonNative
                 {
                     result = RZSC_COPError_t.eSuccessful;
                     // The keys come from keysToGet after GetUserInfo runs, so the rows copied out
-                    // are whatever the call placed in that collection. The number of rows is not
-                    // checked against the size of Items.
+                    // are whatever the call placed in that collection, up to the slots of Items.
                     string[] keys = keysToGet.AllKeys;
                     foreach (var k in keys)
                     {
+                        if (target->Count >= RZSC_UserProfile.ItemSlots) break;
                         // Each item is a 1020-byte slot: the key takes 255 chars starting at
                         // offset 0 and the value takes 255 chars starting at char 255. The third
                         // item, for example, starts 2040 bytes into Items.

@@ -82,9 +82,10 @@ internal unsafe struct RZSC_SystemInfo
 /// Count, then Items: the start of 8 slots of 1020 bytes, a key of 255 chars then its value of
 /// 255 chars.
 /// </summary>
-[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode, Size = 4 + 8 * 1020)]
+[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode, Size = 4 + RZSC_UserProfile.ItemSlots * 1020)]
 internal struct RZSC_UserProfile
 {
+    public const int ItemSlots = 8;
     public int Count;
     public char Items;
 }

@@ -304,6 +304,17 @@ namespace Ixtelin.IxtelinCommonNative.Tests
             Assert.Equal(RZSC_COPError_t.eSuccessful, Module1.RZReadUserProfile(&profile));
             Assert.Equal(1, profile.Count);
             Assert.Equal("country", new string(items));
+
+            var more = new System.Collections.Specialized.NameValueCollection();
+            for (var n = 0; n < RZSC_UserProfile.ItemSlots; n++) more.Add("key" + n, "value" + n);
+            Storage.PutUserInfo(more);
+            var memory = new byte[sizeof(RZSC_UserProfile) + 1020];
+            fixed (byte* native = memory)
+            {
+                Assert.Equal(RZSC_COPError_t.eSuccessful, Module1.RZReadUserProfile((RZSC_UserProfile*)native));
+                Assert.Equal(RZSC_UserProfile.ItemSlots, *(int*)native);
+            }
+            Assert.All(memory.Skip(sizeof(RZSC_UserProfile)), b => Assert.Equal(0, b));
         }
 
         [Fact]
