@@ -63,9 +63,10 @@ namespace Ixtelin.DCS
                         multipartFormDataContent.Add(dataContent, pair.Key);
                     }
 
-                    // FileMode.Open throws if the file is missing. The stream must stay open until
-                    // PostAsync finishes, so the await sits inside this using.
-                    using (var filestream = new System.IO.FileStream(filePath, System.IO.FileMode.Open))
+                    // FileMode.Open throws if the file is missing. The file is only read, so a
+                    // read-only file or one another process is writing can be sent. The stream must
+                    // stay open until PostAsync finishes, so the await sits inside this using.
+                    using (var filestream = new System.IO.FileStream(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
                     {
                         var streamContent = new StreamContent(filestream);
                         streamContent.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/octet-stream");

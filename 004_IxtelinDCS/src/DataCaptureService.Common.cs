@@ -173,7 +173,7 @@ namespace Ixtelin.DCS
 
             // FileMode.Open throws if the file does not exist; no empty list is returned in that
             // case.
-            using (var ins = new FileStream(dataFilePath, FileMode.Open))
+            using (var ins = new FileStream(dataFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             using (IFileReader<T> reader = DataFileReader<T>.OpenReader(ins))
             {
                 while (reader.HasNext())
@@ -211,7 +211,7 @@ namespace Ixtelin.DCS
 
             // Metas are read before the records so the out parameter is filled even when the file
             // holds no records.
-            using (var ins = new FileStream(dataFilePath, FileMode.Open))
+            using (var ins = new FileStream(dataFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             using (IFileReader<T> reader = DataFileReader<T>.OpenReader(ins))
             {
                 var metaKeys = reader.GetMetaKeys();

@@ -52,8 +52,9 @@ namespace Ixtelin.DCS
         /// Constructor of DataCaptureService, please provide unique uuid for every single end user / machine using<br></br>
         /// </summary>
         /// <param name="uuid">unique user id, please provide unique uuid for every single end user / machine using</param>
+        /// <remarks>Keeps the AppConfig already set.</remarks>
         public DataCaptureService(string uuid, string userToken)
-            : this(null as AppConfig, uuid, userToken)
+            : this(AppConfig, uuid, userToken)
         {
         }
 

@@ -81,6 +81,17 @@ namespace Ixtelin.DCS.Tests
         }
 
         [Fact]
+        public async Task ServiceMadeWithoutAConfigUploadsWithTheOneAlreadySet()
+        {
+            NewService();
+            var path = WriteFile();
+
+            await new DataCaptureService("device-2", "user-token").UploadAvroDataAsync(path);
+
+            Assert.Single(Directory.GetFiles(Store));
+        }
+
+        [Fact]
         public async Task SecondUploadRefreshesAndReplacesTheSendTime()
         {
             var service = NewService();
