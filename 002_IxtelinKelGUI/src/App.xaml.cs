@@ -65,7 +65,7 @@ namespace Ixtelin.Kel.GUI {
 
             this.InitializeComponent();
 
-            this.CheckCoreConfigFile();
+            if (!this.CheckCoreConfigFile()) return;
             this.ForceLatestIEVersionStandardMode();
             
             try
@@ -186,7 +186,7 @@ namespace Ixtelin.Kel.GUI {
                 }
 
                 var accountService = ServiceLocator.AccountService;
-                if (appConfig.AutoSignIn)
+                if (appConfig != null && appConfig.AutoSignIn)
                 {
                     await accountService.SwitchToOfflineMode();
                 }
@@ -218,7 +218,11 @@ namespace Ixtelin.Kel.GUI {
                 Process[] captures = Process.GetProcessesByName("ProcessCapturer");
                 foreach (var capture in captures)
                 {
-                    capture.Kill();
+                    try
+                    {
+                        capture.Kill();
+                    }
+                    catch { }
                 }
                 // this will make the app exit, main window has been closed
                 Process.GetCurrentProcess().Kill();
@@ -480,9 +484,10 @@ namespace Ixtelin.Kel.GUI {
             }
 
             InitExceptionHandleWindow(ex, null);
-            if (e.IsTerminating)
+            // closing the exception window has begun the shutdown already; else it runs on the UI thread
+            if (e.IsTerminating && !UserExit)
             {
-                ShutdownApp();
+                this.Dispatcher.Invoke(ShutdownApp);
             }
         }
 
@@ -536,7 +541,7 @@ namespace Ixtelin.Kel.GUI {
         #endregion
 
 
-        private void CheckCoreConfigFile()
+        private bool CheckCoreConfigFile()
         {
             string tip = UtilityHelper.GetStringResources("LoseCoreConfigFileTip");
             string catption = UtilityHelper.GetStringResources("InformationTitle");
@@ -566,7 +571,7 @@ namespace Ixtelin.Kel.GUI {
                 }
 
                 configDirectoryInfo = new DirectoryInfo(ConstantResource.ConfigDirectory + "\\opt");
-                files = configDirectoryInfo.EnumerateFiles("*", SearchOption.TopDirectoryOnly);
+                files = configDirectoryInfo.Exists ? configDirectoryInfo.EnumerateFiles("*", SearchOption.TopDirectoryOnly) : Enumerable.Empty<FileInfo>();
 
                 foreach (FileInfo f in files)
                 {
@@ -578,6 +583,7 @@ namespace Ixtelin.Kel.GUI {
                 {
                     MessageBox.Show(tip, catption, MessageBoxButton.OK, MessageBoxImage.Error);
                     App.Current.Shutdown();
+                    return false;
                 }
 
             }
@@ -585,7 +591,9 @@ namespace Ixtelin.Kel.GUI {
             {
                 MessageBox.Show(tip, catption, MessageBoxButton.OK, MessageBoxImage.Error);
                 App.Current.Shutdown();
+                return false;
             }
+            return true;
         }
 
 
