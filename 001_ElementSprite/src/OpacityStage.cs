@@ -33,7 +33,7 @@ namespace ElementSprite
 				// A NaN opacity means this step leaves opacity alone.
 				if (double.IsNaN(action.Opacity) == false)
 				{
-					var opacityKeyFrame = InnerSpriteActionExtensions.GenerateDoubleKeyFrame(action, action.Opacity);
+					var opacityKeyFrame = action.GenerateDoubleKeyFrame(action.Opacity);
 					targetOpacityAnim.KeyFrames.Add(opacityKeyFrame);
 				}
 

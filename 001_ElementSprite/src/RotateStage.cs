@@ -93,12 +93,12 @@ namespace ElementSprite
 		/// </summary>
 		public RotateStage Set(double angle)
 		{
-			double lastTime = this.Actions.GetLastTime(); ;
+			double lastTime = this.Actions.GetLastTime();
 			return this.Set(angle, double.NaN, double.NaN, lastTime);
 		}
 		public RotateStage Set(double angle, double centerX, double centerY)
 		{
-			double lastTime = this.Actions.GetLastTime(); ;
+			double lastTime = this.Actions.GetLastTime();
 			return this.Set(angle, centerX, centerY, lastTime);
 		}
 		public RotateStage Set(double angle, double time)

@@ -75,7 +75,7 @@ namespace ElementSprite
 		public ScaleStage Set(double scaleX, double scaleY)
 		{
 			// A jump with no time reuses the last time, landing on the previous step's end.
-			double lastTime = this.Actions.GetLastTime(); ;
+			double lastTime = this.Actions.GetLastTime();
 			return this.Set(scaleX, scaleY, lastTime);
 		}
 		public ScaleStage Set(double scaleX, double scaleY, double time)

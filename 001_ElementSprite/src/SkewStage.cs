@@ -75,7 +75,7 @@ namespace ElementSprite
 		public SkewStage Set(double angleX, double angleY)
 		{
 			// A jump with no time reuses the last time, landing on the previous step's end.
-			double lastTime = this.Actions.GetLastTime(); ;
+			double lastTime = this.Actions.GetLastTime();
 			return this.Set(angleX, angleY, lastTime);
 		}
 		public SkewStage Set(double angleX, double angleY, double time)

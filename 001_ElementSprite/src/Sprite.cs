@@ -225,8 +225,7 @@ namespace ElementSprite
             var repeatBehavior = script.RepeatBehavior;
             var repeatCount = 0;
             // Every stage in every repeat gets the same start tick, taken once here.
-            var now = DateTime.Now;
-            var startTime = now.Ticks;
+            var startTime = DateTime.Now.Ticks;
 
             do
             {
@@ -290,37 +289,37 @@ namespace ElementSprite
 
             element.Opacity = this._orignalOpacity;
 
-            var transform = element.RenderTransformGetChild<TranslateTransform>();
+            var translateTransform = element.RenderTransformGetChild<TranslateTransform>();
 
-            if (transform != null)
+            if (translateTransform != null)
             {
-                transform.X = this._orignalX;
-                transform.Y = this._orignalY;
+                translateTransform.X = this._orignalX;
+                translateTransform.Y = this._orignalY;
             }
 
-            var transform2 = element.RenderTransformGetChild<ScaleTransform>();
+            var scaleTransform = element.RenderTransformGetChild<ScaleTransform>();
 
-            if (transform2 != null)
+            if (scaleTransform != null)
             {
-                transform2.ScaleX = this._orignalScaleX;
-                transform2.ScaleY = this._orignalScaleY;
+                scaleTransform.ScaleX = this._orignalScaleX;
+                scaleTransform.ScaleY = this._orignalScaleY;
             }
 
-            var transform3 = element.RenderTransformGetChild<RotateTransform>();
+            var rotateTransform = element.RenderTransformGetChild<RotateTransform>();
 
-            if (transform3 != null)
+            if (rotateTransform != null)
             {
-                transform3.Angle = this._orignalRotateAngle;
-                transform3.CenterX = this._orignalRotateCenterX;
-                transform3.CenterY = this._orignalRotateCenterY;
+                rotateTransform.Angle = this._orignalRotateAngle;
+                rotateTransform.CenterX = this._orignalRotateCenterX;
+                rotateTransform.CenterY = this._orignalRotateCenterY;
             }
 
-            var transform4 = element.RenderTransformGetChild<SkewTransform>();
+            var skewTransform = element.RenderTransformGetChild<SkewTransform>();
 
-            if (transform4 != null)
+            if (skewTransform != null)
             {
-                transform4.AngleX = this._orignalSkewAngleX;
-                transform4.AngleY = this._orignalSkewAngleY;
+                skewTransform.AngleX = this._orignalSkewAngleX;
+                skewTransform.AngleY = this._orignalSkewAngleY;
             }
         }
 
@@ -334,37 +333,37 @@ namespace ElementSprite
 
             this._orignalOpacity = element.Opacity;
 
-            var transform = element.RenderTransformGetChild<TranslateTransform>();
+            var translateTransform = element.RenderTransformGetChild<TranslateTransform>();
 
-            if (transform != null)
+            if (translateTransform != null)
             {
-                this._orignalX = transform.X;
-                this._orignalY = transform.Y;
+                this._orignalX = translateTransform.X;
+                this._orignalY = translateTransform.Y;
             }
 
-            var transform2 = element.RenderTransformGetChild<ScaleTransform>();
+            var scaleTransform = element.RenderTransformGetChild<ScaleTransform>();
 
-            if (transform2 != null)
+            if (scaleTransform != null)
             {
-                this._orignalScaleX = transform2.ScaleX;
-                this._orignalScaleY = transform2.ScaleY;
+                this._orignalScaleX = scaleTransform.ScaleX;
+                this._orignalScaleY = scaleTransform.ScaleY;
             }
 
-            var transform3 = element.RenderTransformGetChild<RotateTransform>();
+            var rotateTransform = element.RenderTransformGetChild<RotateTransform>();
 
-            if (transform3 != null)
+            if (rotateTransform != null)
             {
-                this._orignalRotateAngle = transform3.Angle;
-                this._orignalRotateCenterX = transform3.CenterX;
-                this._orignalRotateCenterY = transform3.CenterY;
+                this._orignalRotateAngle = rotateTransform.Angle;
+                this._orignalRotateCenterX = rotateTransform.CenterX;
+                this._orignalRotateCenterY = rotateTransform.CenterY;
             }
 
-            var transform4 = element.RenderTransformGetChild<SkewTransform>();
+            var skewTransform = element.RenderTransformGetChild<SkewTransform>();
 
-            if (transform4 != null)
+            if (skewTransform != null)
             {
-                this._orignalSkewAngleX = transform4.AngleX;
-                this._orignalSkewAngleY = transform4.AngleY;
+                this._orignalSkewAngleX = skewTransform.AngleX;
+                this._orignalSkewAngleY = skewTransform.AngleY;
             }
         }
 

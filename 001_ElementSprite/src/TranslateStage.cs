@@ -86,7 +86,7 @@ namespace ElementSprite
         /// </summary>
         public TranslateStage Set(Double x, Double y)
         {
-            var time = this.Actions.GetLastTime<TranslateAction>();
+            var time = this.Actions.GetLastTime();
 
             return this.Set(x, y, time);
         }
@@ -94,7 +94,7 @@ namespace ElementSprite
         public TranslateStage Set(Double x, Double y, Double time)
         {
             // Each new time is checked against the actions already added.
-            this.Actions.CheckNewTime<TranslateAction>(time);
+            this.Actions.CheckNewTime(time);
 
             var action = new TranslateAction
             {
@@ -113,7 +113,7 @@ namespace ElementSprite
         {
             // The default move lasts 0.23 after the previous action; for a last time of 1.0 it
             // ends at 1.23.
-            var time = 0.23 + this.Actions.GetLastTime<TranslateAction>();
+            var time = 0.23 + this.Actions.GetLastTime();
 
             return this.To(x, y, time, null);
         }
@@ -135,7 +135,7 @@ namespace ElementSprite
 
         public TranslateStage To(Double x, Double y, Double time, EasingFunctionBase easing)
         {
-            this.Actions.CheckNewTime<TranslateAction>(time);
+            this.Actions.CheckNewTime(time);
 
             var action = new TranslateAction
             {
