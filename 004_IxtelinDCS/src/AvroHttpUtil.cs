@@ -23,9 +23,7 @@ namespace Ixtelin.DCS
                     httpClient.DefaultRequestHeaders.Add(pair.Key, pair.Value);
                 }
 
-                var httpParam = new FormUrlEncodedContent(parameters);
-
-                using (httpParam)
+                using (var httpParam = new FormUrlEncodedContent(parameters))
                 {
                     var httpResp = await httpClient.PostAsync(url, httpParam);
                     var respStr = await httpResp.Content.ReadAsStringAsync();

@@ -374,19 +374,16 @@ namespace Ixtelin.DCS
 
             var uploadUriBlock = await S3Uploader.GetUploadUriBlockAsync(accessToken, ticket, avroFilePath, AppConfig);
             await S3Uploader.PostAvroFileAsync(uploadUriBlock, avroFilePath);
-
-            return;
         }
 
         private Dictionary<string, string> GetBasicMetas()
         {
             var dict = new Dictionary<string, string>();
-            var appConfig = AppConfig;
 
             // Dictionary.Add throws if UUID or ClientId is null, because the value is allowed but
             // the AppConfig access is not when AppConfig itself is null.
             dict.Add("ixtelin.uid", this.UUID);
-            dict.Add("ixtelin.pid", appConfig.ClientId);
+            dict.Add("ixtelin.pid", AppConfig.ClientId);
             dict.Add("ixtelin.save_time", FormatDateTime(DateTime.UtcNow));
             // The IP is filled in the background by GetLocalIP, so early calls may omit this key.
             if (!string.IsNullOrEmpty(_localIP))

@@ -41,21 +41,20 @@ namespace Ixtelin.DCS
 
                 // The response must contain refresh_token, ticket and access_token, or the indexer
                 // throws KeyNotFoundException.
-                var refreshTokenDic = oAuthJson;
                 var refreshTokenContent = new Dictionary<string, string> {
                         {
-                            "refresh_token", refreshTokenDic["refresh_token"]
+                            "refresh_token", oAuthJson["refresh_token"]
                         }
                     };
                 SerializeJsonData(refreshTokenPath, refreshTokenContent);
 
                 var ticketContent = new Dictionary<string, string> {
                         {
-                            "ticket", refreshTokenDic["ticket"]
+                            "ticket", oAuthJson["ticket"]
                         }
                     };
                 SerializeJsonData(ticketPath, ticketContent);
-                return refreshTokenDic["access_token"];
+                return oAuthJson["access_token"];
             }
             else
             {
@@ -65,7 +64,6 @@ namespace Ixtelin.DCS
                     var oAuthJson = await OAuth.GetTokenByRefreshAsync(uuid, refreshToken, AppConfig);
 
                     // update refresh token
-                    var refreshTokenDic = oAuthJson;
                     var refreshTokenContent = new Dictionary<string, string> {
                         {
                             "refresh_token",  oAuthJson["refresh_token"]
@@ -74,7 +72,7 @@ namespace Ixtelin.DCS
                     // Only the refresh token is rewritten; ticket.json keeps the ticket from the
                     // first login.
                     SerializeJsonData(refreshTokenPath, refreshTokenContent);
-                    return refreshTokenDic["access_token"];
+                    return oAuthJson["access_token"];
                 }
                 catch { }
                 await Task.Run(() =>
