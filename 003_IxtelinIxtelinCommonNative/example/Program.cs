@@ -9,23 +9,23 @@ unsafe class Program
 {
     static void Main(string[] args)
     {
-        Module1.RZStorageInitialize(RZSC_Project_t.eProjectClient);
+        NativeExports.RZStorageInitialize(RZSC_Project_t.eProjectClient);
 
         var register = (RZSC_RegisterRequest*)Alloc(sizeof(RZSC_RegisterRequest));
         Fill(register->emailAddress, args[0]);
         Fill(register->password, args[1]);
         Fill(register->confirmPassword, args[1]);
-        Console.WriteLine($"RZRegister: {Module1.RZRegister(register)}");
+        Console.WriteLine($"RZRegister: {NativeExports.RZRegister(register)}");
 
         var login = (RZSC_LoginRequest*)Alloc(sizeof(RZSC_LoginRequest));
         Fill(login->userName, args[0]);
         Fill(login->password, args[1] + "-wrong");
-        Console.WriteLine($"RZLogin with a wrong password: {Module1.RZLogin(login)}, error codes: {string.Join(", ", new Span<int>(&login->errorCode0, login->numErrorCodes).ToArray())}");
+        Console.WriteLine($"RZLogin with a wrong password: {NativeExports.RZLogin(login)}, error codes: {string.Join(", ", new Span<int>(&login->errorCode0, login->numErrorCodes).ToArray())}");
         Fill(login->password, args[1]);
-        Console.WriteLine($"RZLogin: {Module1.RZLogin(login)}");
+        Console.WriteLine($"RZLogin: {NativeExports.RZLogin(login)}");
 
         var user = (RZSC_CurrentUser*)Alloc(sizeof(RZSC_CurrentUser));
-        Console.WriteLine($"RZGetCurrentUser: {Module1.RZGetCurrentUser(user)}");
+        Console.WriteLine($"RZGetCurrentUser: {NativeExports.RZGetCurrentUser(user)}");
         Console.WriteLine($"  e-mail {new string(user->emailAddress)}, server id {new string(user->serverID)}, home {new string(user->homeFolder)}, offline {user->offlineMode}");
 
         Marshal.FreeHGlobal((IntPtr)register);

@@ -1,7 +1,7 @@
 using System.Runtime.InteropServices;
 
 // The C structs and enums of the native interface, as the native callers lay them out: sequential,
-// with 2-byte chars. Module1 names them without a namespace.
+// with 2-byte chars. NativeExports names them without a namespace.
 
 [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
 internal unsafe struct RZSC_SavedCredentials

@@ -14,23 +14,23 @@ using Xunit;
 namespace Ixtelin.IxtelinCommonNative.Tests
 {
     /// <summary>
-    /// Calls Module1 as a native caller would, with the structs in native memory.
+    /// Calls NativeExports as a native caller would, with the structs in native memory.
     /// </summary>
-    public unsafe class Module1Tests : IDisposable
+    public unsafe class NativeExportsTests : IDisposable
     {
         private static MainStorage Storage => Singleton<MainStorage>.Instance;
         private readonly string _root = Path.Combine(Path.GetTempPath(), "native-tests-" + Guid.NewGuid().ToString("N"));
         private readonly string _email = Guid.NewGuid().ToString("N") + "@example.com";
 
-        public Module1Tests()
+        public NativeExportsTests()
         {
             Storage.RootFolder = _root;
-            Assert.Equal(RZSC_Error_t.eSuccess, Module1.RZStorageInitialize(RZSC_Project_t.eProjectClient));
+            Assert.Equal(RZSC_Error_t.eSuccess, NativeExports.RZStorageInitialize(RZSC_Project_t.eProjectClient));
         }
 
         public void Dispose()
         {
-            Module1.RZStorageShutdown();
+            NativeExports.RZStorageShutdown();
             Directory.Delete(_root, true);
         }
 
@@ -48,7 +48,7 @@ namespace Ixtelin.IxtelinCommonNative.Tests
             Fill(request.emailAddress, email);
             Fill(request.password, password);
             Fill(request.confirmPassword, confirm);
-            return Module1.RZRegister(&request);
+            return NativeExports.RZRegister(&request);
         }
 
         private static RZSC_Error_t Login(string user, string password, out int[] codes)
@@ -56,7 +56,7 @@ namespace Ixtelin.IxtelinCommonNative.Tests
             RZSC_LoginRequest request = default;
             Fill(request.userName, user);
             Fill(request.password, password);
-            var result = Module1.RZLogin(&request);
+            var result = NativeExports.RZLogin(&request);
             codes = Codes(&request.errorCode0, request.numErrorCodes);
             return result;
         }
@@ -72,13 +72,13 @@ namespace Ixtelin.IxtelinCommonNative.Tests
             RZSC_LoginRequest request = default;
             Fill(request.userName, user);
             Fill(request.password, password);
-            Assert.Equal(RZSC_Error_t.eSuccess, Module1.RZSaveLogin(&request, stayLoggedIn));
+            Assert.Equal(RZSC_Error_t.eSuccess, NativeExports.RZSaveLogin(&request, stayLoggedIn));
         }
 
         private static string CurrentEmail()
         {
             RZSC_CurrentUser user = default;
-            return Module1.RZGetCurrentUser(&user) == RZSC_Error_t.eSuccess ? new string(user.emailAddress) : null;
+            return NativeExports.RZGetCurrentUser(&user) == RZSC_Error_t.eSuccess ? new string(user.emailAddress) : null;
         }
 
         [Fact]
@@ -98,36 +98,36 @@ namespace Ixtelin.IxtelinCommonNative.Tests
         public void SavedLoginDrivesAutoAndLastLogin()
         {
             RZSC_SavedCredentials saved = default;
-            Assert.Equal(RZSC_Error_t.eNoSavedCredentials, Module1.RZGetSavedCredentials(&saved));
+            Assert.Equal(RZSC_Error_t.eNoSavedCredentials, NativeExports.RZGetSavedCredentials(&saved));
             Assert.Equal(RZSC_Error_t.eSuccess, Register(_email, "pw", "pw"));
             SaveLogin(_email, "pw", false);
 
-            Assert.Equal(RZSC_Error_t.eSuccess, Module1.RZGetSavedCredentials(&saved));
+            Assert.Equal(RZSC_Error_t.eSuccess, NativeExports.RZGetSavedCredentials(&saved));
             Assert.Equal(_email, new string(saved.userName));
             Assert.Equal("pw", new string(saved.password));
-            Assert.False(Module1.RZAutoLoginEnabled());
-            Assert.False(Module1.RZTryAutoLogin());
-            Assert.True(Module1.RZTryLastLogin());
+            Assert.False(NativeExports.RZAutoLoginEnabled());
+            Assert.False(NativeExports.RZTryAutoLogin());
+            Assert.True(NativeExports.RZTryLastLogin());
 
-            Module1.RZLogout();
+            NativeExports.RZLogout();
             SaveLogin(_email, "pw", true);
-            Assert.True(Module1.RZAutoLoginEnabled());
-            Assert.True(Module1.RZTryAutoLogin());
+            Assert.True(NativeExports.RZAutoLoginEnabled());
+            Assert.True(NativeExports.RZTryAutoLogin());
             Assert.Equal(_email, CurrentEmail());
         }
 
         [Fact]
         public void LoginDialogKeepsTheUserAndChangeUserSignsInTheSavedOne()
         {
-            Assert.False(Module1.RZRequestLogin());
+            Assert.False(NativeExports.RZRequestLogin());
             Assert.Equal(RZSC_Error_t.eSuccess, Register(_email, "pw", "pw"));
             SaveLogin(_email, "pw", false);
             var other = "other-" + _email;
             SignIn(other);
 
-            Assert.True(Module1.RZRequestLogin());
+            Assert.True(NativeExports.RZRequestLogin());
             Assert.Equal(other, CurrentEmail());
-            Assert.True(Module1.RZChangeUser());
+            Assert.True(NativeExports.RZChangeUser());
             Assert.Equal(_email, CurrentEmail());
         }
 
@@ -135,10 +135,10 @@ namespace Ixtelin.IxtelinCommonNative.Tests
         public void CurrentUserIsCopiedOut()
         {
             RZSC_CurrentUser user = default;
-            Assert.Equal(RZSC_Error_t.eNoCurrentUser, Module1.RZGetCurrentUser(&user));
+            Assert.Equal(RZSC_Error_t.eNoCurrentUser, NativeExports.RZGetCurrentUser(&user));
             SignIn(_email);
 
-            Assert.Equal(RZSC_Error_t.eSuccess, Module1.RZGetCurrentUser(&user));
+            Assert.Equal(RZSC_Error_t.eSuccess, NativeExports.RZGetCurrentUser(&user));
 
             Assert.Equal(_email, new string(user.emailAddress));
             Assert.Equal(Storage.CurrentUser.ServerID, new string(user.serverID));
@@ -154,15 +154,15 @@ namespace Ixtelin.IxtelinCommonNative.Tests
             Fill(request.oldPassword, "pw");
             Fill(request.newPassword, "new");
             Fill(request.newPasswordConfirm, "new");
-            Assert.Equal(RZSC_ChangePasswordStatus_t.eChangePasswordFailure, Module1.RZChangePassword(&request));
+            Assert.Equal(RZSC_ChangePasswordStatus_t.eChangePasswordFailure, NativeExports.RZChangePassword(&request));
             Assert.Equal(new[] { 4001 }, Codes(&request.errorCode0, request.numErrorCodes));
             SignIn(_email);
 
             Fill(request.oldPassword, "wrong");
-            Assert.Equal(RZSC_ChangePasswordStatus_t.eChangePasswordError, Module1.RZChangePassword(&request));
+            Assert.Equal(RZSC_ChangePasswordStatus_t.eChangePasswordError, NativeExports.RZChangePassword(&request));
             Assert.Equal(new[] { ErrorCodes.WrongOldPassword }, Codes(&request.errorCode0, request.numErrorCodes));
             Fill(request.oldPassword, "pw");
-            Assert.Equal(RZSC_ChangePasswordStatus_t.eChangePasswordSuccess, Module1.RZChangePassword(&request));
+            Assert.Equal(RZSC_ChangePasswordStatus_t.eChangePasswordSuccess, NativeExports.RZChangePassword(&request));
             Assert.Equal(0, request.numErrorCodes);
             Assert.Equal(RZSC_Error_t.eSuccess, Login(_email, "new", out _));
         }
@@ -170,13 +170,13 @@ namespace Ixtelin.IxtelinCommonNative.Tests
         [Fact]
         public void LogoutAndOnlineMode()
         {
-            Assert.Equal(RZSC_LoginStatus_t.eLoginNoCurrentUser, Module1.RZSwitchToOnlineMode());
+            Assert.Equal(RZSC_LoginStatus_t.eLoginNoCurrentUser, NativeExports.RZSwitchToOnlineMode());
             SignIn(_email);
             Storage.CurrentUser.OfflineMode = true;
 
-            Assert.Equal(RZSC_LoginStatus_t.eLoginSuccess, Module1.RZSwitchToOnlineMode());
+            Assert.Equal(RZSC_LoginStatus_t.eLoginSuccess, NativeExports.RZSwitchToOnlineMode());
             Assert.False(Storage.CurrentUser.OfflineMode);
-            Assert.Equal(RZSC_Error_t.eSuccess, Module1.RZLogout());
+            Assert.Equal(RZSC_Error_t.eSuccess, NativeExports.RZLogout());
             Assert.Null(CurrentEmail());
         }
 
@@ -186,7 +186,7 @@ namespace Ixtelin.IxtelinCommonNative.Tests
             SignIn(_email);
             var buffer = stackalloc char[200];
 
-            Assert.Equal(RZSC_Error_t.eSuccess, Module1.RZGetPasswordResetUrl(buffer, 400));
+            Assert.Equal(RZSC_Error_t.eSuccess, NativeExports.RZGetPasswordResetUrl(buffer, 400));
 
             Assert.EndsWith("?email=" + Uri.EscapeDataString(_email), new string(buffer));
         }
@@ -205,9 +205,9 @@ namespace Ixtelin.IxtelinCommonNative.Tests
 
             fixed (char* title = "Crash", description = "It stopped", data = "build 7")
             {
-                Assert.Equal(1, Module1.RZSubmitFeedbackReport(RZSC_FeedbackProduct_t.eFeedbackProductClient, RZSC_FeedbackCategory_t.eFeedbackCategoryProblem, title, description, false));
-                Assert.Equal(2, Module1.RZSubmitFeedbackReport2(RZSC_FeedbackProduct_t.eFeedbackProductDevice, RZSC_FeedbackCategory_t.eFeedbackCategorySuggestion, title, description, false, data));
-                Assert.Equal(3, Module1.RZSubmitFeedbackReport3(RZSC_FeedbackProduct_t.eFeedbackProductClient, RZSC_FeedbackCategory_t.eFeedbackCategoryProblem, title, description, false, data, &files));
+                Assert.Equal(1, NativeExports.RZSubmitFeedbackReport(RZSC_FeedbackProduct_t.eFeedbackProductClient, RZSC_FeedbackCategory_t.eFeedbackCategoryProblem, title, description, false));
+                Assert.Equal(2, NativeExports.RZSubmitFeedbackReport2(RZSC_FeedbackProduct_t.eFeedbackProductDevice, RZSC_FeedbackCategory_t.eFeedbackCategorySuggestion, title, description, false, data));
+                Assert.Equal(3, NativeExports.RZSubmitFeedbackReport3(RZSC_FeedbackProduct_t.eFeedbackProductClient, RZSC_FeedbackCategory_t.eFeedbackCategoryProblem, title, description, false, data, &files));
             }
 
             var reports = Path.Combine(_root, "Machine", "Common", "Feedback");
@@ -222,10 +222,10 @@ namespace Ixtelin.IxtelinCommonNative.Tests
             var logRoot = Path.Combine(_root, "logs");
             fixed (char* root = logRoot, message = "native caller says hello", title = "t", description = "d")
             {
-                Assert.Equal(RZSC_Error_t.eSuccess, Module1.RZEnableLogging(root));
-                Module1.RZWriteLogEntry(message);
+                Assert.Equal(RZSC_Error_t.eSuccess, NativeExports.RZEnableLogging(root));
+                NativeExports.RZWriteLogEntry(message);
 
-                Assert.Equal(1, Module1.RZSubmitFeedbackReport(RZSC_FeedbackProduct_t.eFeedbackProductClient, RZSC_FeedbackCategory_t.eFeedbackCategoryProblem, title, description, true));
+                Assert.Equal(1, NativeExports.RZSubmitFeedbackReport(RZSC_FeedbackProduct_t.eFeedbackProductClient, RZSC_FeedbackCategory_t.eFeedbackCategoryProblem, title, description, true));
             }
 
             Assert.Contains("native caller says hello", File.ReadAllText(Path.Combine(logRoot, "ixtelin.log")));
@@ -236,10 +236,10 @@ namespace Ixtelin.IxtelinCommonNative.Tests
         public void NetworkStatus()
         {
             var window = (HWND__*)0x1234;
-            Module1.RZRegisterForNetworkStatus(window);
+            NativeExports.RZRegisterForNetworkStatus(window);
 
-            Assert.Equal(NetworkInterface.GetIsNetworkAvailable(), Module1.RZNetworkIsUp());
-            Module1.RZUnRegisterForNetworkStatus(window);
+            Assert.Equal(NetworkInterface.GetIsNetworkAvailable(), NativeExports.RZNetworkIsUp());
+            NativeExports.RZUnRegisterForNetworkStatus(window);
         }
 
         [Fact]
@@ -251,14 +251,14 @@ namespace Ixtelin.IxtelinCommonNative.Tests
             spec.ProjectType = RZSC_Project_t.eProjectClient;
             Fill(spec.ProjectFolder, "Cache");
 
-            Assert.Equal(RZSC_Error_t.eSuccess, Module1.RZGetStorageFolder(&spec, buffer, 520));
+            Assert.Equal(RZSC_Error_t.eSuccess, NativeExports.RZGetStorageFolder(&spec, buffer, 520));
             Assert.Equal(Path.Combine(_root, "Machine", "Client", "Cache"), new string(buffer));
             Assert.True(Directory.Exists(new string(buffer)));
-            Assert.Equal(RZSC_Error_t.eSuccess, Module1.RZGetProjectFolder(RZSC_UserPreference_t.eUserPreferenceUser, RZSC_Project_t.eProjectCommon, buffer, 520));
+            Assert.Equal(RZSC_Error_t.eSuccess, NativeExports.RZGetProjectFolder(RZSC_UserPreference_t.eUserPreferenceUser, RZSC_Project_t.eProjectCommon, buffer, 520));
             Assert.Equal(Path.Combine(_root, "User", "Common"), new string(buffer));
             fixed (char* sub = "Skins")
             {
-                Assert.Equal(RZSC_Error_t.eSuccess, Module1.RZGetProjectSubFolder(RZSC_UserPreference_t.eUserPreferenceUser, RZSC_Project_t.eProjectClient, sub, buffer, 520));
+                Assert.Equal(RZSC_Error_t.eSuccess, NativeExports.RZGetProjectSubFolder(RZSC_UserPreference_t.eUserPreferenceUser, RZSC_Project_t.eProjectClient, sub, buffer, 520));
             }
             Assert.True(Directory.Exists(Path.Combine(_root, "User", "Client", "Skins")));
         }
@@ -268,7 +268,7 @@ namespace Ixtelin.IxtelinCommonNative.Tests
         {
             RZSC_SystemInfo info = default;
 
-            Assert.Equal(1, Module1.RzGetSystemInfo(&info));
+            Assert.Equal(1, NativeExports.RzGetSystemInfo(&info));
 
             var osName = RuntimeInformation.OSDescription;
             Assert.Equal(osName.Substring(0, Math.Min(osName.Length, 127)), new string((char*)info.OSName));
@@ -280,7 +280,7 @@ namespace Ixtelin.IxtelinCommonNative.Tests
         public void ProfileIsWrittenReadAndDeletedThroughTheSlots()
         {
             RZSC_UserProfile profile = default;
-            Assert.Equal(RZSC_COPError_t.eNotSignedIn, Module1.RZReadUserProfile(&profile));
+            Assert.Equal(RZSC_COPError_t.eNotSignedIn, NativeExports.RZReadUserProfile(&profile));
             SignIn(_email);
             var items = (char*)&profile.Items;
             profile.Count = 2;
@@ -289,19 +289,19 @@ namespace Ixtelin.IxtelinCommonNative.Tests
             Fill(items + 510, "country");
             Fill(items + 765, "PT");
 
-            Assert.Equal(RZSC_COPError_t.eSuccessful, Module1.RZWriteUserProfile(&profile));
+            Assert.Equal(RZSC_COPError_t.eSuccessful, NativeExports.RZWriteUserProfile(&profile));
             profile = default;
-            Assert.Equal(RZSC_COPError_t.eSuccessful, Module1.RZReadUserProfile(&profile));
+            Assert.Equal(RZSC_COPError_t.eSuccessful, NativeExports.RZReadUserProfile(&profile));
             Assert.Equal(2, profile.Count);
             Assert.Equal("country", new string(items + 510));
             Assert.Equal("PT", new string(items + 765));
 
             fixed (char* name = "nickname")
             {
-                Assert.Equal(RZSC_COPError_t.eSuccessful, Module1.RZDeleteUserProfileItem(name));
-                Assert.Equal(RZSC_COPError_t.eItemNotFound, Module1.RZDeleteUserProfileItem(name));
+                Assert.Equal(RZSC_COPError_t.eSuccessful, NativeExports.RZDeleteUserProfileItem(name));
+                Assert.Equal(RZSC_COPError_t.eItemNotFound, NativeExports.RZDeleteUserProfileItem(name));
             }
-            Assert.Equal(RZSC_COPError_t.eSuccessful, Module1.RZReadUserProfile(&profile));
+            Assert.Equal(RZSC_COPError_t.eSuccessful, NativeExports.RZReadUserProfile(&profile));
             Assert.Equal(1, profile.Count);
             Assert.Equal("country", new string(items));
 
@@ -311,7 +311,7 @@ namespace Ixtelin.IxtelinCommonNative.Tests
             var memory = new byte[sizeof(RZSC_UserProfile) + 1020];
             fixed (byte* native = memory)
             {
-                Assert.Equal(RZSC_COPError_t.eSuccessful, Module1.RZReadUserProfile((RZSC_UserProfile*)native));
+                Assert.Equal(RZSC_COPError_t.eSuccessful, NativeExports.RZReadUserProfile((RZSC_UserProfile*)native));
                 Assert.Equal(RZSC_UserProfile.ItemSlots, *(int*)native);
             }
             Assert.All(memory.Skip(sizeof(RZSC_UserProfile)), b => Assert.Equal(0, b));
@@ -329,13 +329,13 @@ namespace Ixtelin.IxtelinCommonNative.Tests
 
             fixed (char* avatarIn = avatar, aboutMeIn = aboutMe, avatarOut = avatar + ".out", aboutMeOut = aboutMe + ".out")
             {
-                Assert.Equal(RZSC_COPError_t.eFileNotFound, Module1.RZGetAvatarToFile(avatarOut, saveAs, 520));
-                Assert.Equal(RZSC_COPError_t.eSuccessful, Module1.RZPutAvatarFromFile(avatarIn));
-                Assert.Equal(RZSC_COPError_t.eSuccessful, Module1.RZPutAboutMeFromFile(aboutMeIn));
+                Assert.Equal(RZSC_COPError_t.eFileNotFound, NativeExports.RZGetAvatarToFile(avatarOut, saveAs, 520));
+                Assert.Equal(RZSC_COPError_t.eSuccessful, NativeExports.RZPutAvatarFromFile(avatarIn));
+                Assert.Equal(RZSC_COPError_t.eSuccessful, NativeExports.RZPutAboutMeFromFile(aboutMeIn));
 
-                Assert.Equal(RZSC_COPError_t.eSuccessful, Module1.RZGetAvatarToFile(avatarOut, saveAs, 520));
+                Assert.Equal(RZSC_COPError_t.eSuccessful, NativeExports.RZGetAvatarToFile(avatarOut, saveAs, 520));
                 Assert.Equal(avatar + ".out", new string(saveAs));
-                Assert.Equal(RZSC_COPError_t.eSuccessful, Module1.RZGetAboutMeToFile(aboutMeOut, saveAs, 520));
+                Assert.Equal(RZSC_COPError_t.eSuccessful, NativeExports.RZGetAboutMeToFile(aboutMeOut, saveAs, 520));
                 Assert.Equal(aboutMe + ".out", new string(saveAs));
             }
             Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(avatar + ".out"));
@@ -347,12 +347,12 @@ namespace Ixtelin.IxtelinCommonNative.Tests
         {
             var buffer = stackalloc char[10];
 
-            Assert.Equal(RZSC_Error_t.eSuccess, Module1.copyString(new string('x', 300), buffer, 20));
+            Assert.Equal(RZSC_Error_t.eSuccess, NativeExports.copyString(new string('x', 300), buffer, 20));
             Assert.Equal(new string('x', 9), new string(buffer));
-            Assert.Equal(RZSC_Error_t.eSuccess, Module1.copyString("abc", buffer, 20));
+            Assert.Equal(RZSC_Error_t.eSuccess, NativeExports.copyString("abc", buffer, 20));
             Assert.Equal("abc", new string(buffer));
-            Assert.Equal(RZSC_Error_t.eInvalidArgument, Module1.copyString("abc", null, 20));
-            Assert.Equal(RZSC_Error_t.eBufferCopyFailed, Module1.copyString("abc", buffer, 1));
+            Assert.Equal(RZSC_Error_t.eInvalidArgument, NativeExports.copyString("abc", null, 20));
+            Assert.Equal(RZSC_Error_t.eBufferCopyFailed, NativeExports.copyString("abc", buffer, 1));
         }
 
         [Fact]
@@ -361,7 +361,7 @@ namespace Ixtelin.IxtelinCommonNative.Tests
             RZSC_RegisterRequest request = default;
             Fill(request.confirmPassword, "x");
 
-            Assert.Equal(RZSC_Error_t.eGeneralError, Module1.RZRegister(&request));
+            Assert.Equal(RZSC_Error_t.eGeneralError, NativeExports.RZRegister(&request));
 
             Assert.Equal(2, request.numErrorCodes);
             Assert.Equal(new[] { ErrorCodes.EmptyEmail, ErrorCodes.EmptyPassword }, Codes(&request.errorCode0, 2));

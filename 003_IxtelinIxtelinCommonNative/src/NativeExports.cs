@@ -7,7 +7,7 @@ using Ixtelin.Storage;
 
 namespace Ixtelin.IxtelinCommonNative
 {
-    internal static class Module1
+    internal static class NativeExports
     {
         internal static bool RZAutoLoginEnabled()
         {
@@ -68,24 +68,22 @@ namespace Ixtelin.IxtelinCommonNative
 
         internal static unsafe RZSC_Error_t RZLogin(RZSC_LoginRequest* request)
         {
-            RZSC_LoginRequest* p = request;
-
-            string userName = new string(p->userName);
-            string password = new string(p->password);
+            string userName = new string(request->userName);
+            string password = new string(request->password);
             LoginResponse response = Singleton<MainStorage>.Instance.Authenticate(new LoginRequest(userName, password));
             if (response.Status == LoginStatus.Success)
             {
-                p->numErrorCodes = 0;
+                request->numErrorCodes = 0;
                 return RZSC_Error_t.eSuccess;
             }
 
             // return error
             //
-            int capacity = (int)((sizeof(RZSC_LoginRequest) - ((byte*)&p->errorCode0 - (byte*)p)) / sizeof(int));
+            int capacity = (int)((sizeof(RZSC_LoginRequest) - ((byte*)&request->errorCode0 - (byte*)request)) / sizeof(int));
             int count = Math.Min(response.ErrorCodes.Count, capacity);
-            p->numErrorCodes = count;
+            request->numErrorCodes = count;
             for (int loop = 0; loop < count; ++loop)
-                (&p->errorCode0)[loop] = Convert.ToInt32(response.ErrorCodes[loop]);
+                (&request->errorCode0)[loop] = Convert.ToInt32(response.ErrorCodes[loop]);
 
             return RZSC_Error_t.eGeneralError;
         }
@@ -93,25 +91,23 @@ namespace Ixtelin.IxtelinCommonNative
 
         internal static unsafe RZSC_Error_t RZRegister(RZSC_RegisterRequest* request)
         {
-            RZSC_RegisterRequest* p = request;
-
-            string emailAddress = new string(p->emailAddress);
-            string password = new string(p->password);
-            string confirmPassword = new string(p->confirmPassword);
+            string emailAddress = new string(request->emailAddress);
+            string password = new string(request->password);
+            string confirmPassword = new string(request->confirmPassword);
             RegisterUserResponse response = Singleton<MainStorage>.Instance.RegisterUser(new RegisterUserRequest(emailAddress, password, confirmPassword));
             if (response.Status == RegisterUserStatus.Success)
             {
-                p->numErrorCodes = 0;
+                request->numErrorCodes = 0;
                 return RZSC_Error_t.eSuccess;
             }
 
             // return error
             //
-            int capacity = (int)((sizeof(RZSC_RegisterRequest) - ((byte*)&p->errorCode0 - (byte*)p)) / sizeof(int));
+            int capacity = (int)((sizeof(RZSC_RegisterRequest) - ((byte*)&request->errorCode0 - (byte*)request)) / sizeof(int));
             int count = Math.Min(response.ErrorCodes.Count, capacity);
-            p->numErrorCodes = count;
+            request->numErrorCodes = count;
             for (int loop = 0; loop < count; ++loop)
-                (&p->errorCode0)[loop] = Convert.ToInt32(response.ErrorCodes[loop]);
+                (&request->errorCode0)[loop] = Convert.ToInt32(response.ErrorCodes[loop]);
 
             return RZSC_Error_t.eGeneralError;
         }
@@ -121,33 +117,31 @@ namespace Ixtelin.IxtelinCommonNative
         {
             unsafe
             {
-                RZSC_ChangePasswordRequest* p = request;
-
                 if (Singleton<MainStorage>.Instance.CurrentUser == null)
                 {
                     // Without a signed-in user, this reports a single error code and never reaches
                     // ChangePassword, so the null CurrentUser is never dereferenced.
-                    p->numErrorCodes = 1;
-                    p->errorCode0 = 4001;
+                    request->numErrorCodes = 1;
+                    request->errorCode0 = 4001;
                     return RZSC_ChangePasswordStatus_t.eChangePasswordFailure;
                 }
 
                 // change my password
                 //
-                ChangePasswordResponse response = Singleton<MainStorage>.Instance.CurrentUser.ChangePassword(new string(p->newPassword), new string(p->newPasswordConfirm), new string(p->oldPassword));
+                ChangePasswordResponse response = Singleton<MainStorage>.Instance.CurrentUser.ChangePassword(new string(request->newPassword), new string(request->newPasswordConfirm), new string(request->oldPassword));
                 if (response.Status == ChangePasswordStatus.Success)
                 {
-                    p->numErrorCodes = 0;
+                    request->numErrorCodes = 0;
                     return RZSC_ChangePasswordStatus_t.eChangePasswordSuccess;
                 }
 
                 // return error
                 //
-                int capacity = (int)((sizeof(RZSC_ChangePasswordRequest) - ((byte*)&p->errorCode0 - (byte*)p)) / sizeof(int));
+                int capacity = (int)((sizeof(RZSC_ChangePasswordRequest) - ((byte*)&request->errorCode0 - (byte*)request)) / sizeof(int));
                 int count = Math.Min(response.ErrorCodes.Count, capacity);
-                p->numErrorCodes = count;
+                request->numErrorCodes = count;
                 for (int loop = 0; loop < count; ++loop)
-                    (&p->errorCode0)[loop] = Convert.ToInt32(response.ErrorCodes[loop]);
+                    (&request->errorCode0)[loop] = Convert.ToInt32(response.ErrorCodes[loop]);
 
                 return RZSC_ChangePasswordStatus_t.eChangePasswordError;
             }
@@ -158,12 +152,10 @@ namespace Ixtelin.IxtelinCommonNative
         {
             unsafe
             {
-                RZSC_LoginRequest* p = request;
-
                 // save the login information
                 //
-                string userName = new string(p->userName);
-                string password = new string(p->password);
+                string userName = new string(request->userName);
+                string password = new string(request->password);
                 IxtelinLogins.AddLogin(userName, password, stayLoggedIn);
 
                 return RZSC_Error_t.eSuccess;
@@ -285,8 +277,7 @@ namespace Ixtelin.IxtelinCommonNative
         {
             unsafe
             {
-                IntPtr hwnd = (IntPtr)hWnd;
-                Singleton<MainStorage>.Instance.RegisterForNetworkStatus(hwnd);
+                Singleton<MainStorage>.Instance.RegisterForNetworkStatus((IntPtr)hWnd);
             }
         }
 
@@ -295,8 +286,7 @@ namespace Ixtelin.IxtelinCommonNative
         {
             unsafe
             {
-                IntPtr hwnd = (IntPtr)hWnd;
-                Singleton<MainStorage>.Instance.UnRegisterForNetworkStatus(hwnd);
+                Singleton<MainStorage>.Instance.UnRegisterForNetworkStatus((IntPtr)hWnd);
             }
         }
 
@@ -419,11 +409,10 @@ namespace Ixtelin.IxtelinCommonNative
         }
 
 
-        internal static unsafe int RzGetSystemInfo(RZSC_SystemInfo* pSystemInfo)
+        internal static unsafe int RzGetSystemInfo(RZSC_SystemInfo* systemInfo)
         {
             unsafe
             {
-                RZSC_SystemInfo* systemInfo = pSystemInfo;
                 // Each system-info field is a 256-byte buffer, so at most 127 chars plus the
                 // terminator fit.
                 copyString(Singleton<SystemInfo>.Instance.OSName, (char*)systemInfo->OSName, 256);
@@ -446,8 +435,7 @@ namespace Ixtelin.IxtelinCommonNative
                 RZSC_COPError_t result = RZSC_COPError_t.eGeneralFailure;
                 NameValueCollection keysToGet = new NameValueCollection();
                 UserInfoResponse results = Singleton<MainStorage>.Instance.GetUserInfo(keysToGet);
-                RZSC_UserProfile* target = userProfile;
-                *((int*)target) = 0;
+                userProfile->Count = 0;
                 if (results.Status == UserInfoStatus.Success)
                 {
                     result = RZSC_COPError_t.eSuccessful;
@@ -456,16 +444,16 @@ namespace Ixtelin.IxtelinCommonNative
                     string[] keys = keysToGet.AllKeys;
                     foreach (var k in keys)
                     {
-                        if (target->Count >= RZSC_UserProfile.ItemSlots) break;
+                        if (userProfile->Count >= RZSC_UserProfile.ItemSlots) break;
                         // Each item is a 1020-byte slot: the key takes 255 chars starting at
                         // offset 0 and the value takes 255 chars starting at char 255. The third
                         // item, for example, starts 2040 bytes into Items.
-                        char* item = (char*)((byte*)&(target->Items) + (target->Count) * 1020);
+                        char* item = (char*)((byte*)&(userProfile->Items) + (userProfile->Count) * 1020);
                         // 510 bytes means 255 chars, which includes the terminator. Longer keys
                         // and values are truncated.
                         copyString(k, item, 510);
                         copyString(keysToGet[k], item + 255, 510);
-                        ++(target->Count);
+                        ++(userProfile->Count);
                     }
                 }
                 else if (results.ErrorCodes.Count > 0)
@@ -483,12 +471,11 @@ namespace Ixtelin.IxtelinCommonNative
             {
                 RZSC_COPError_t result = RZSC_COPError_t.eGeneralFailure;
                 NameValueCollection valuesToWrite = new NameValueCollection();
-                RZSC_UserProfile* source = userProfile;
                 // This reads Count slots using the same 1020-byte layout as RZReadUserProfile. The
                 // caller must keep Count within the number of slots it actually filled.
-                for (int n = 0; n < source->Count; ++n)
+                for (int n = 0; n < userProfile->Count; ++n)
                 {
-                    char* item = (char*)((byte*)&(source->Items) + n * 1020);
+                    char* item = (char*)((byte*)&(userProfile->Items) + n * 1020);
                     string key = new string(item);
                     string val = new string(item + 255);
                     // NameValueCollection.Add keeps repeated keys, joining their values with
@@ -512,8 +499,7 @@ namespace Ixtelin.IxtelinCommonNative
             unsafe
             {
                 RZSC_COPError_t result = RZSC_COPError_t.eGeneralFailure;
-                string _itemName = new string(itemName);
-                UserInfoResponse results = Singleton<MainStorage>.Instance.DeleteUserInfo(_itemName);
+                UserInfoResponse results = Singleton<MainStorage>.Instance.DeleteUserInfo(new string(itemName));
                 if (results.Status == UserInfoStatus.Success)
                 {
                     result = RZSC_COPError_t.eSuccessful;
@@ -531,8 +517,7 @@ namespace Ixtelin.IxtelinCommonNative
             unsafe
             {
                 RZSC_COPError_t result;
-                string _fileName = new string(fileName);
-                UserInfoResponse results = Singleton<MainStorage>.Instance.GetAvatarToFile(_fileName);
+                UserInfoResponse results = Singleton<MainStorage>.Instance.GetAvatarToFile(new string(fileName));
                 if (results.Status == UserInfoStatus.Success)
                 {
                     // The saved file name is copied only on success. On failure the caller's
@@ -557,8 +542,7 @@ namespace Ixtelin.IxtelinCommonNative
             unsafe
             {
                 RZSC_COPError_t result;
-                string _fileName = new string(fileName);
-                UserInfoResponse results = Singleton<MainStorage>.Instance.GetAboutMeToFile(_fileName);
+                UserInfoResponse results = Singleton<MainStorage>.Instance.GetAboutMeToFile(new string(fileName));
                 if (results.Status == UserInfoStatus.Success)
                 {
                     copyString(results.SaveAsFileName, saveAsFileName, buf_size);
@@ -582,8 +566,7 @@ namespace Ixtelin.IxtelinCommonNative
             unsafe
             {
                 RZSC_COPError_t result;
-                string _fileName = new string(fileName);
-                UserInfoResponse results = Singleton<MainStorage>.Instance.PutAvatarFromFile(_fileName);
+                UserInfoResponse results = Singleton<MainStorage>.Instance.PutAvatarFromFile(new string(fileName));
                 if (results.Status == UserInfoStatus.Success)
                 {
                     result = RZSC_COPError_t.eSuccessful;
@@ -605,8 +588,7 @@ namespace Ixtelin.IxtelinCommonNative
             unsafe
             {
                 RZSC_COPError_t result;
-                string _fileName = new string(fileName);
-                UserInfoResponse results = Singleton<MainStorage>.Instance.PutAboutMeFromFile(_fileName);
+                UserInfoResponse results = Singleton<MainStorage>.Instance.PutAboutMeFromFile(new string(fileName));
                 if (results.Status == UserInfoStatus.Success)
                 {
                     result = RZSC_COPError_t.eSuccessful;
