@@ -1,4 +1,4 @@
-// Stand-in for the data capture server that 004_IxtelinDCS talks to, which can't be had here.
+// Stand-in for the data capture server that IxtelinDCS talks to, which can't be had here.
 // It does the server's work on 127.0.0.1: issues and checks OAuth tokens, hands out upload
 // blocks, keeps the uploaded files in a folder and echoes the caller's address.
 using System;
