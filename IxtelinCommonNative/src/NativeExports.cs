@@ -630,7 +630,7 @@ namespace Ixtelin.IxtelinCommonNative
                 IntPtr ptr = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(managedString);
                 unsafe
                 {
-                    char * p = (char*)(void*)ptr;
+                    char * p = (char*)ptr;
                     if (null != p)
                     {
                         char * q = p;
