@@ -85,7 +85,7 @@ namespace ElementSprite
 			// A paused earlier run is resumed first; executors that are claimed again are then
 			// stopped and restarted by their own ExecuteAsync.
 			if (State == ExecutorStates.Paused) Resume();
-			var actorCount = 0;
+			var passCount = 0;
 			while (true)
 			{
 				var taskList = new List<Task<Boolean>>();
@@ -120,11 +120,11 @@ namespace ElementSprite
 					taskList.Add(_skewExecutor.ExecuteAsync(stage.Skew));
 				}
 				// Stop
-				if (taskList.Count == 0) return actorCount > 0;
+				if (taskList.Count == 0) return passCount > 0;
 				await Task.WhenAll(taskList);
-				++actorCount;
+				++passCount;
 				if (_isStoped) return false;
-				if (loop.HasCount && actorCount >= loop.Count) return true;
+				if (loop.HasCount && passCount >= loop.Count) return true;
 				// A duration-based repeat runs a single pass only.
 				if (loop.HasDuration) return true;
 			}
